@@ -1,0 +1,49 @@
+using System;
+using System.Collections;
+
+namespace Braveren.AppFramework
+{
+	public class ValuePropertyPreset<T>
+	{
+		public bool IsOverriden { get; set; }
+
+		public string Name { get; set; }
+
+		public T Value { get; set; }
+
+		public bool IsCustom { get; set; }
+
+		public ValuePropertyPreset(string name, bool isCustom)
+		{
+			Name = name;
+			IsCustom = isCustom;
+			IsOverriden = false;
+		}
+
+		public ValuePropertyPreset(string name, T value, bool isEditable)
+		{
+			Name = name;
+			Value = value;
+			IsCustom = isEditable;
+			IsOverriden = true;
+		}
+	}
+
+	/// <summary>
+	/// Custom presets are placed after the others; all other presets are sorted by ordinal name.
+	/// </summary>
+	public class PresetsComparer<T> : IComparer
+	{
+		public int Compare(object x, object y)
+		{
+			ValuePropertyPreset<T> valuePropertyPreset = (ValuePropertyPreset<T>)x;
+			ValuePropertyPreset<T> valuePropertyPreset2 = (ValuePropertyPreset<T>)y;
+			// Only x is checked for IsCustom, so two custom presets do not compare symmetrically.
+			if (valuePropertyPreset.IsCustom)
+			{
+				return 1;
+			}
+			return StringComparer.Ordinal.Compare(valuePropertyPreset.Name, valuePropertyPreset2.Name);
+		}
+	}
+}
