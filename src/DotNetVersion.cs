@@ -82,7 +82,7 @@ namespace Braveren.AppFramework
             GetCORVersion(buffer, 255, ref sz);
             
             // Decodes the buffer as UTF-16, matching the wide characters the runtime writes.
-            return System.Text.Encoding.Unicode.GetString(buffer);
+            return System.Text.Encoding.Unicode.GetString(buffer, 0, ((int)sz - 1) * 2);
         }
 
         public static int GetCLRMajorVersion()

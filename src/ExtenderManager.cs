@@ -159,6 +159,7 @@ namespace Braveren.AppFramework
                 }
             }
             _regInfo.Clear();
+            _initOrder.Clear();
             return res;
         }
 

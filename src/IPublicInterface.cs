@@ -3,6 +3,14 @@ using System.Collections.Generic;
 namespace Braveren.AppFramework
 {
     /// <summary>
+    /// A service that one part publishes through PublicInterface for the others to find.
+    /// </summary>
+    public interface IPublicInterface
+    {
+        string Description { get; }
+    }
+
+    /// <summary>
     /// Per-type holder for default-change delegates, created on the first Publish of that type.
     /// </summary>
     internal class PIRegInfo

@@ -10,12 +10,12 @@ namespace Braveren.AppFramework
     public class IndexedInstanceTracker<T> : IEnumerable<T>
     {
         private ulong _maxIndex;
-        private RBHashTable<ulong, T> _hashTable;
+        private RBTree<ulong, T> _hashTable;
 
         public IndexedInstanceTracker()
         {
             _maxIndex = 0;
-            _hashTable = new RBHashTable<ulong, T>();
+            _hashTable = new RBTree<ulong, T>();
         }
 
         /// <summary>

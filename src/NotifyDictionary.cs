@@ -3,29 +3,6 @@ using System;
 namespace Braveren.AppFramework
 {
 	/// <summary>
-	/// The types of actions that can affect an NotifyDictionary.
-	/// </summary>
-    public enum NotifyDictionaryChangedAction
-	{
-		/// <summary>
-		/// An item is added to the list.
-		/// </summary>
-		Add,
-		/// <summary>
-		/// An item is removed from the list.
-		/// </summary>
-		Remove,
-		/// <summary>
-		/// An item is replaced in the list.
-		/// </summary>
-		Replace,
-		/// <summary>
-		/// The list is cleared of all of it's elements.
-		/// </summary>
-		Clear
-	}
-
-	/// <summary>
 	/// Element changed event args.
 	/// </summary>
 	public class NotifyDictionaryChangedEventArgs<TKey, TValue> : System.EventArgs

@@ -66,9 +66,9 @@ namespace Braveren.AppFramework
                 if (base.TryGetValue(key, out oldValue))
                 {
                     base[key] = value;
-                    // Replacing an existing key is reported with the Remove action, carrying the
+                    // Replacing an existing key is reported with the Replace action, carrying the
                     // old value and the new one.
-                    OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Remove, key, oldValue, value));
+                    OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Replace, key, oldValue, value));
                 }
                 else
                 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Runtime.InteropServices;
 
-using Braveren.Controls.Diagnostics;
 
 namespace Braveren.AppFramework
 {

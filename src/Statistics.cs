@@ -3,8 +3,6 @@ using System.Windows;
 using System.IO.IsolatedStorage;
 using System.Runtime.InteropServices;
 using Braveren.AppFramework;
-using Braveren.AppFramework.Component;
-using Braveren.Controls.Diagnostics;
 
 namespace Braveren.AppFramework
 {

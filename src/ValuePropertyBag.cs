@@ -874,7 +874,7 @@ namespace Braveren.AppFramework
                     // new, and it never removes the old ones.
                     if ( _locks.ContainsKey( temp.LockID ) == false )
                     {
-                        PropertyLocking pl = PropertyLocking.CreatePropertyLocking( this, temp.LockID );
+                        PropertyLocking pl = Braveren.AppFramework.PropertyLocking.CreatePropertyLocking( this, temp.LockID );
                         // A lock that could not be created is not stored, so a later call tries
                         // that ID again.
                         if ( pl != null )

@@ -216,16 +216,17 @@ namespace Braveren.AppFramework
 
 		public override void ResetValueToDefault()
 		{
-			SelectedItem = DefaultItem;
+			// The stored index, not DefaultItem, which a mapped list reports as a mapped value.
+			SelectedItem = _defaultItem;
 			if (Value.RecentItemList.Count > 0)
 			{
 				// In the displayed list the default sits after the recent entries and the
 				// separator. Example: 2 recent items and default 3 give index 6.
-				_valueSelectedIndex = DefaultItem + Value.RecentItemList.Count + 1;
+				_valueSelectedIndex = _defaultItem + Value.RecentItemList.Count + 1;
 			}
 			else
 			{
-				_valueSelectedIndex = DefaultItem;
+				_valueSelectedIndex = _defaultItem;
 			}
 			OnPropertyChanged("ValueSelectedIndex");
 		}

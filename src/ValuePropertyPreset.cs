@@ -38,10 +38,10 @@ namespace Braveren.AppFramework
 		{
 			ValuePropertyPreset<T> valuePropertyPreset = (ValuePropertyPreset<T>)x;
 			ValuePropertyPreset<T> valuePropertyPreset2 = (ValuePropertyPreset<T>)y;
-			// Only x is checked for IsCustom, so two custom presets do not compare symmetrically.
-			if (valuePropertyPreset.IsCustom)
+			// A custom preset goes after a named one; two of the same kind are ordered by name.
+			if (valuePropertyPreset.IsCustom != valuePropertyPreset2.IsCustom)
 			{
-				return 1;
+				return valuePropertyPreset.IsCustom ? 1 : -1;
 			}
 			return StringComparer.Ordinal.Compare(valuePropertyPreset.Name, valuePropertyPreset2.Name);
 		}
