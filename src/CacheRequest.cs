@@ -38,7 +38,7 @@ namespace Braveren.AppFramework
 					if ((_state == CacheRequestState.Cancelled) || (_state == value))
 						return;
 
-					SetState(value);
+					_state = value;
 				}
 
 				OnStateChanged();
@@ -72,7 +72,7 @@ namespace Braveren.AppFramework
 				if (_state == CacheRequestState.Cancelled)
 					return CancelCacheRequestResult.Cancelled;
 
-				SetState(CacheRequestState.Cancelled);
+				_state = CacheRequestState.Cancelled;
 			}
 
 			OnStateChanged();
@@ -88,18 +88,18 @@ namespace Braveren.AppFramework
 				_owner.DisposeItemForRequest(this);
 		}
 
-		private void SetState(CacheRequestState state)
-		{
-			_state = state;
-			if (IsCompleted)
-				_completed.Set();
-		}
-
+		/// <summary>
+		/// Raises StateChanged, then signals AsyncWaitHandle once the request is complete, so a
+		/// caller that waited sees what the handlers did.
+		/// </summary>
 		private void OnStateChanged()
 		{
 			EventHandler<CacheRequestStateEventArgs> handler = StateChanged;
 			if (handler != null)
 				handler(this, new CacheRequestStateEventArgs());
+
+			if (IsCompleted)
+				_completed.Set();
 		}
 	}
 }

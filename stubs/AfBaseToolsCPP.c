@@ -34,8 +34,6 @@
  * is on USB when its sysfs device path, or that of a device it is built on (slaves), runs
  * through a USB bus. A path that does not exist, or is not on a block device, gives false.
  *
- * log10 comes from the libm the host process (Mono) already links; the build line has no -lm.
- *
  * SetWaitCursor: there is no cursor here; the stand-in keeps the state and says on stderr
  * when the wait cursor turns on or off.
  */
