@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Braveren.AppFramework
 {
@@ -21,7 +20,7 @@ namespace Braveren.AppFramework
         {
             ClassMap.Add(typeof(T), classType);
 
-            if (IsInitPhase && _defaults.Contains(classType.FullName))
+            if (IsInitPhase && PublicInterface.Defaults.Contains(classType.FullName))
             {
                 ClassMap.SetDefValue(typeof(T), classType);
             }
@@ -47,47 +46,13 @@ namespace Braveren.AppFramework
 
         //////////////////////////////////////////////////////////////////////////
 
-        public static bool IsInitPhase
-        {
-            get
-            {
-                return _bInitPhase;
-            }
-            set
-            {
-                // settings.xml beside the assembly is read on the first set only, as PublicInterface does.
-                if (_defaults == null)
-                {
-                    string settingsFile = System.IO.Path.GetDirectoryName(new System.Uri(
-                        System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + "\\settings.xml";
-
-                    _defaults = new List<string>();
-
-                    Settings setts = new Settings(settingsFile);
-
-                    int index = 0;
-
-                    while (true)
-                    {
-                        string val = setts.ReadString("DefaultPublicInterfaces", "Type", null, index++);
-
-                        if (val == null)
-                        {
-                            break;
-                        }
-
-                        _defaults.Add(val);
-                    }
-                }
-
-                _bInitPhase = value;
-            }
-        }
+        /// <summary>
+        /// While true, a class that settings.xml lists becomes the default when it is registered.
+        /// </summary>
+        public static bool IsInitPhase { get; set; }
 
         //////////////////////////////////////////////////////////////////////////
 
         private static MultiMapWithDefault<Type, Type> ClassMap = new MultiMapWithDefault<Type, Type>();
-        private static List<string> _defaults = null; // full class names, which are defaults
-        private static bool _bInitPhase = false;
     }
 }

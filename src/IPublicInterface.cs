@@ -250,6 +250,21 @@ namespace Braveren.AppFramework
             }
         }
 
+        /// <summary>
+        /// The type names settings.xml lists under DefaultPublicInterfaces, read as IsInitPhase reads them.
+        /// </summary>
+        internal static List<string> Defaults
+        {
+            get
+            {
+                if (_defaults == null)
+                {
+                    IsInitPhase = _bInitPhase;
+                }
+                return _defaults;
+            }
+        }
+
         //////////////////////////////////////////////////////////////////////////
 
         private static MultiMapWithDefault<System.Type, IPublicInterface>   InterfaceMap    = new MultiMapWithDefault<System.Type, IPublicInterface>();
