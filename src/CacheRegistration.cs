@@ -1,33 +1,22 @@
 namespace Braveren.AppFramework
 {
-    public class CacheRegistration : Braveren.AppFramework.ExtenderRegistration
+    /// <summary>
+    /// Started by ExtenderManager itself, before the assembly scan; not an ExtenderRegistration,
+    /// so the scan doesn't run it a second time.
+    /// </summary>
+    public class CacheRegistration
     {
-        /// <summary>
-        /// No prerequisites; publishes ICache, on which the thumbnail generators depend.
-        /// </summary>
-        private static string[] dependon = new string[0];
-        private static string[] publish = { "ICache" };
-
-        public override Error GetDependencies(out string[] depending, out string[] publishing)
-        {
-            depending = dependon;
-            publishing = publish;
-            return Error.OK;
-        }
-
         /// <summary>
         /// Registers Cache as the class Caches creates for ICache.
         /// </summary>
-        public override Error Init()
+        public void Init()
         {
             ClassTypeImplementingInterface.Register<ICache>(typeof(Cache));
-            return Error.OK;
         }
 
-        public override Error ShutDown()
+        public void ShutDown()
         {
             Caches.Shutdown();
-            return Error.OK;
         }
     }
 }

@@ -39,17 +39,18 @@ namespace Braveren.AppFramework
         public new void Add(TKey key, TValue value)
         {
             base.Add(key, value);
-            OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Add, key, value, value));
+            OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Add, key, default(TValue), value));
         }
 
         public new bool Remove(TKey key)
         {
+            TValue oldValue;
+            base.TryGetValue(key, out oldValue);
             bool bRes = base.Remove(key);
             if (bRes)
             {
-                // Only raised when a key was actually present; the removed value is not reported,
-                // both value slots are default.
-                OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Remove, key, default(TValue), default(TValue)));
+                // Only raised when a key was actually present; the removed value is the old value.
+                OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Remove, key, oldValue, default(TValue)));
             }
             return bRes;
         }
@@ -75,7 +76,7 @@ namespace Braveren.AppFramework
                     // Detect addition of new value.
 
                     base.Add(key, value);
-                    OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Add, key , value, value));
+                    OnDictionaryChanged(this, new NotifyDictionaryChangedEventArgs<TKey, TValue>(NotifyDictionaryChangedAction.Add, key , default(TValue), value));
                 }
             }
         }

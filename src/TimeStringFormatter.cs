@@ -25,11 +25,6 @@ namespace Braveren.AppFramework
             {
                 sec++;
                 mSec = 0;
-                if (sec == 60)
-                {
-                    // A carry into 60 is clamped to 59 so the output stays under a minute.
-                    sec = 59;
-                }
             }
             return sign + sec.ToString("D2") + "." + mSec.ToString("D3");
         }
@@ -54,10 +49,6 @@ namespace Braveren.AppFramework
             {
                 sec++;
                 restFrames = 0;
-                if (sec == 60)
-                {
-                    sec = 59;
-                }
             }
             if (restFrames < 0)
             {
@@ -74,8 +65,7 @@ namespace Braveren.AppFramework
                 sign = "-";
                 v *= -1;
             }
-            // Hours are not wrapped before the carry, so inputs of a day or more print more than
-            // 24 hours unless a carry lands exactly on 24.
+            // Hours are not wrapped, so inputs of a day or more print 24 hours or more.
             int hour = (int)(v) / 3600;
             v -= hour * 3600;
             int min = (int)(v) / 60;
@@ -96,11 +86,6 @@ namespace Braveren.AppFramework
                 {
                     min = 0;
                     hour++;
-                }
-                // Only a carry that lands exactly on 24 hours wraps to zero.
-                if (hour == 24)
-                {
-                    hour = 0;
                 }
             }
             return sign + hour.ToString("D2") + ":" + min.ToString("D2") + ":" + sec.ToString("D2") + "." + mSec.ToString("D3");
@@ -136,10 +121,6 @@ namespace Braveren.AppFramework
                 {
                     min = 0;
                     hour++;
-                }
-                if (hour == 24)
-                {
-                    hour = 0;
                 }
             }
             if (restFrames < 0)

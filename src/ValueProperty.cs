@@ -72,8 +72,7 @@ namespace Braveren.AppFramework
 		}
 
 		/// <summary>
-		/// If either side is null the flag is left untouched. The comparison uses object.Equals,
-		/// not Equal.
+		/// If either side is null the flag is left untouched. The comparison uses the type's Equal.
 		/// </summary>
 		private void CheckIsDefault()
 		{
@@ -82,7 +81,7 @@ namespace Braveren.AppFramework
 				return;
 			}
 
-			bool bIsDefault = _Value.Value.Equals(_Value.Default);
+			bool bIsDefault = Equal(_Value.Value, _Value.Default);
 			if (_bIsDefault != bIsDefault)
 			{
 				_bIsDefault = bIsDefault;
@@ -103,6 +102,7 @@ namespace Braveren.AppFramework
 			ValueProperty<TValue> fromDoubleValueProperty = (ValueProperty<TValue>)fromValueProperty;
 			_Value = fromDoubleValueProperty._Value;
 			OnChange("Value");
+			CheckIsDefault();
 		}
 
 		protected ValueProperty() { }

@@ -5,8 +5,10 @@
  *   MessageBox                                             (ExtenderManager.ErrorMessage)
  * For WH_MOUSE, when DISPLAY names an X server, a thread follows the X pointer (libX11 is loaded
  * at run time, so no X headers are needed) and calls the hook procedure for every move with a
- * mouse-hook struct laid out as Statistics.MouseHookStruct, until the hook is removed. With no
- * DISPLAY (or no libX11) the hook is installed and never called.
+ * mouse-hook struct laid out as Statistics.MouseHookStruct, until the hook is removed. Each call
+ * runs on a short-lived thread of its own (pthread_create + pthread_join), so the thread that
+ * entered managed code ends each time and Mono doesn't wait for it at exit. With no DISPLAY (or
+ * no libX11) the hook is installed and never called.
  * Strings come from Mono as UTF-8 (CharSet.Auto on Unix).
  */
 #include <dlfcn.h>
@@ -53,6 +55,9 @@ typedef struct Hook
 	HOOKPROC proc;
 	void *display;
 	pthread_t thread;
+	pthread_t caller;
+	volatile int calling;
+	MOUSEHOOKSTRUCT mhs;
 	volatile int stop;
 	int detached;
 	struct Hook *next;
@@ -77,6 +82,13 @@ static int load_x11(void)
 	return 0;
 }
 
+static void *call_proc(void *arg)
+{
+	Hook *hook = (Hook *)arg;
+	hook->proc(0, WM_MOUSEMOVE, (intptr_t)&hook->mhs);
+	return NULL;
+}
+
 static void *follow_pointer(void *arg)
 {
 	Hook *hook = (Hook *)arg;
@@ -96,7 +108,11 @@ static void *follow_pointer(void *arg)
 		}
 		else if (mhs.x != lastx || mhs.y != lasty)
 		{
-			hook->proc(0, WM_MOUSEMOVE, (intptr_t)&mhs);
+			hook->mhs = mhs;
+			hook->calling = 1;
+			if (pthread_create(&hook->caller, NULL, call_proc, hook) == 0)
+				pthread_join(hook->caller, NULL);
+			hook->calling = 0;
 		}
 		lastx = mhs.x;
 		lasty = mhs.y;
@@ -152,7 +168,7 @@ int UnhookWindowsHookEx(int idHook)
 	{
 		hook->stop = 1;
 		/* Unhooked from inside the hook procedure: the thread ends by itself after it returns. */
-		if (pthread_equal(hook->thread, pthread_self()))
+		if (hook->calling && pthread_equal(hook->caller, pthread_self()))
 		{
 			hook->detached = 1;
 			pthread_detach(hook->thread);

@@ -455,6 +455,8 @@ public class CacheTests : IDisposable
         em.Folder = Path.GetDirectoryName(typeof(Caches).Assembly.Location);
         em.Pattern = "Braveren.AppFramework.dll";
         em.Initialize(true, Guid.NewGuid());
+        Maintenance m = new Maintenance();
+        PublicInterface.Publish<ICacheMaintenance>(m);
         try
         {
             Caches.ThumbnailCache.Directory = _dir;
@@ -475,11 +477,15 @@ public class CacheTests : IDisposable
             string text = Path.Combine(_dir, "a.txt");
             File.WriteAllText(text, "x");
             Assert.Equal(CacheRequestState.Failed, Caches.ThumbnailCache.RequestData(text, new ThumbTarget(), new ThumbnailProperties(8, 8), CacheOptions.File).State);
+            Assert.Equal(new Size(6, 6), Thumb(Image(12, 12, "c.png"), 6, 6, CacheOptions.TransientFile));
         }
         finally
         {
             em.Shutdown();
+            PublicInterface.Revoke<ICacheMaintenance>(m);
         }
+        // The caller's maintenance took the transient file over, so shutting down leaves it.
+        Assert.Single(Files("transient"));
     }
 
     [Fact]

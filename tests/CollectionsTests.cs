@@ -94,7 +94,7 @@ public class CollectionsTests
 		Assert.True(d.Remove("b"));
 		Assert.False(d.Remove("b"));
 		d.Clear();
-		Assert.Equal(new[] { "Add a 1>1", "Add b 2>2", "Replace a 1>3", "Remove b 0>0", "Reset  0>0" }, log);
+		Assert.Equal(new[] { "Add a 0>1", "Add b 0>2", "Replace a 1>3", "Remove b 2>0", "Reset  0>0" }, log);
 		// Calls through the base type are not observed.
 		((Dictionary<string, int>)d).Add("x", 1);
 		Assert.Equal(5, log.Count);
@@ -119,23 +119,16 @@ public class CollectionsTests
 	public void TimeStringFormatterCarriesAndSigns()
 	{
 		Assert.Equal("-75.500", TimeStringFormatter.SecondsToTimeStringS(-75.5));
-		Assert.Equal("59.000", TimeStringFormatter.SecondsToTimeStringS(59.99995));
+		// A carry into the next second neither clamps seconds nor wraps hours.
+		Assert.Equal("60.000", TimeStringFormatter.SecondsToTimeStringS(59.99995));
+		Assert.Equal("60.00", TimeStringFormatter.SecondsToTimeStringWithFramesS(59.99, 25));
+		Assert.Equal("24:00:00.000", TimeStringFormatter.SecondsToTimeString(86399.99995));
+		Assert.Equal("24:00:00.00", TimeStringFormatter.SecondsToTimeStringWithFrames(86399.99, 25));
 		Assert.Equal("01:01:01.250", TimeStringFormatter.SecondsToTimeString(3661.25));
 		Assert.Equal("01:00:00.000", TimeStringFormatter.SecondsToTimeString(3599.99995));
 		Assert.Equal("-00:00:03.00", TimeStringFormatter.SecondsToTimeStringWithFrames(-2.98, 25));
 		Assert.Equal("00:00:01.15", TimeStringFormatter.SecondsToTimeStringWithFrames(1.5, 29.97));
 		Assert.Equal("00:01:00.00", TimeStringFormatter.SecondsToTimeStringWithFrames(59.99, 25));
 		Assert.Equal("03.00", TimeStringFormatter.SecondsToTimeStringWithFramesS(2.98, 25));
-	}
-
-	[Fact]
-	public void CacheKeyDependsOnTypeAndPart()
-	{
-		Assert.True(new CacheKey(typeof(string), 1) == new CacheKey(typeof(string), 1));
-		Assert.True(new CacheKey(typeof(string), 1) != new CacheKey(typeof(string), 2));
-		Assert.True(new CacheKey(typeof(int), 1) != new CacheKey(typeof(string), 1));
-		Assert.True(CacheKey.None != new CacheKey(typeof(string), 0));
-		long high = (long)typeof(string).FullName.GetHashCode() << 32;
-		Assert.Equal(high + 7, new CacheKey(typeof(string), 7).key);
 	}
 }

@@ -1,10 +1,12 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Braveren.AppFramework;
+using Microsoft.CSharp;
 using Microsoft.Win32;
 using Xunit;
 
@@ -195,6 +197,27 @@ public class StatisticsTests
         finally
         {
             Stop();
+        }
+
+        // A program whose pointer moved under the hook still ends when its Main returns.
+        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MouseHookExit.exe");
+        var options = new CompilerParameters { OutputAssembly = exe, GenerateExecutable = true };
+        options.ReferencedAssemblies.Add("System.dll");
+        options.ReferencedAssemblies.Add(typeof(IStatistics).Assembly.Location);
+        CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(options, @"
+class P { static void Main() {
+    new Braveren.AppFramework.StatisticsRegistration().Init();
+    foreach (int x in new[] { 100, 160, 100 }) {
+        System.Diagnostics.Process.Start(""xdotool"", ""mousemove "" + x + "" 100"").WaitForExit();
+        System.Threading.Thread.Sleep(50);
+    } } }");
+        Assert.False(built.Errors.HasErrors);
+        using (Process child = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
+        {
+            bool ended = child.WaitForExit(20000);
+            if (!ended)
+                child.Kill();
+            Assert.True(ended, "the process did not end");
         }
     }
 

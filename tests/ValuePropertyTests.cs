@@ -41,6 +41,11 @@ public class ValuePropertyTests
 		p.ResetValueToDefault();
 		Assert.Equal(100, p.Value);
 		Assert.True(p.IsDefault);
+		// IsDefault compares by the kind's Equal: equal bytes in a new array.
+		var bin = new ValuePropertyBinary("b", "", new byte[] { 1, 2 }, true, true, false, false, null, null);
+		bin.Value = new byte[] { 9 };
+		bin.Value = new byte[] { 1, 2 };
+		Assert.True(bin.IsDefault);
 		// A 0..0 range means no range at all.
 		var free = new ValuePropertyInt("f", 0, 0, 1000);
 		Assert.Equal(1000, free.Value);
@@ -187,6 +192,7 @@ public class ValuePropertyTests
 
 		to.Merge(from, false);
 		Assert.Equal(4, ((ValuePropertyDouble)to.GetProperty("b")).Value);
+		Assert.False(to.GetProperty("b").IsDefault);
 		Assert.Null(to.GetProperty("n"));
 		to.Merge(from, true);
 		Assert.Same(onlyInFrom, to.GetProperty("n"));
