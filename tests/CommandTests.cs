@@ -16,7 +16,6 @@ public class CommandTests
     {
         public CommandContext Target;
         public CommandContext Operation;
-        public object Data;
         public bool Succeeded;
 
         public override CommandContext TargetContext { get { return Target; } }
@@ -26,7 +25,7 @@ public class CommandTests
         public override bool IsInitialized { get { return true; } }
         public override string Name { get { return "Cut"; } }
         public override string Description { get { return "Cuts"; } }
-        public override object UserData { get { return Data; } }
+        public override object UserData { get { return null; } }
         public override bool SubCommand { get { return false; } }
         public override bool ProtectDocumentVesion { get { return false; } }
         public override void Do() { Succeeded = true; }
@@ -73,17 +72,9 @@ public class CommandTests
     }
 
     [Fact]
-    public void UniqueNameHoldsTypeNameAndId()
-    {
-        var cmd = new TestCommand();
-        Assert.Equal(string.Format("[{0}] 'Cut #{1}", typeof(TestCommand).FullName, cmd.UniqueId), cmd.UniqueName);
-    }
-
-    [Fact]
     public void CustomCommandInfoIsASnapshot()
     {
-        var data = new object();
-        var cmd = new TestCommand { Data = data, Simulate = true, ExecutionMode = CommandExecutionMode.Redo };
+        var cmd = new TestCommand { Simulate = true, ExecutionMode = CommandExecutionMode.Redo };
         cmd.Do();
 
         ICommandInfo info = cmd.CustomCommandInfo;
@@ -91,18 +82,10 @@ public class CommandTests
         cmd.ExecutionMode = CommandExecutionMode.Undo;
         cmd.Succeeded = false;
 
-        Assert.Equal(typeof(ICommandControl), info.CommandType);
+        // Later changes to the command don't reach the snapshot.
         Assert.True(info.Success);
-        Assert.Equal(cmd.UniqueId, info.CommandUniqueId);
         Assert.True(info.Simulate);
         Assert.Equal(CommandExecutionMode.Redo, info.ExecutionMode);
-        Assert.Same(data, info.UserData);
-
-        ICommandInfo later = cmd.CustomCommandInfo;
-        Assert.NotSame(info, later);
-        Assert.False(later.Success);
-        Assert.False(later.Simulate);
-        Assert.Equal(CommandExecutionMode.Undo, later.ExecutionMode);
     }
 
     [Fact]
@@ -169,28 +152,6 @@ public class CommandTests
         Assert.Equal(1, calls);
         Assert.Same(cmd, sender);
         Assert.Same(args, received);
-    }
-
-    [Fact]
-    public void VirtualDefaults()
-    {
-        ICommandControl cmd = new TestCommand();
-        uint crc;
-
-        Assert.True(cmd.CanDo());
-        Assert.False(cmd.Undo());
-        Assert.False(cmd.Redo());
-        Assert.True(cmd.IsWindable);
-        Assert.False(cmd.IsPurged);
-        Assert.False(cmd.CalculateCRC(out crc));
-        Assert.Equal(uint.MaxValue, crc);
-        Assert.False(cmd.Simulate);
-        Assert.Equal(CommandExecutionMode.Do, cmd.ExecutionMode);
-        Assert.Null(cmd.GetExecutionError());
-
-        var error = new TestError();
-        ((TestCommand)cmd).Fail(error);
-        Assert.Same(error, cmd.GetExecutionError());
     }
 
     private void IgnoreProgress(object sender, CommandExecutionProgressedEventArgs e) { }

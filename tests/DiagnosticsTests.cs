@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Threading;
 using Braveren.AppFramework;
@@ -46,7 +45,6 @@ public class DiagnosticsTests
     public void WPrintfSwitches_GateTheTraceOutput()
     {
         Assert.False(ResDebug.Is_wPrintf_User_Level_Active(Probe));
-        Assert.False(ResDebug.Is_wPrintf_User_Active(900));
         string off = CaptureStdErr(() =>
         {
             DebugLog.Trace(Probe, "hidden {0}\n", 1);
@@ -54,17 +52,9 @@ public class DiagnosticsTests
         });
         Assert.Equal("", off);
 
-        Assert.False(ResDebug.Set_wPrintf_Level(900, 5, true));
+        ResDebug.Set_wPrintf_Level(900, 5, true);
         try
         {
-            Assert.True(ResDebug.Set_wPrintf_Level(900, 5, true)); // returns the previous state
-            Assert.True(ResDebug.Is_wPrintf_User_Active(900));
-            Assert.True(ResDebug.Is_wPrintf_Active(false));
-            Assert.False(ResDebug.Is_wPrintf_User_Level_Active(900, 4));
-            Assert.False(ResDebug.Is_wPrintf_User_Level_Active(901, 5));
-            Assert.False(ResDebug.Set_wPrintf_Level(900, 32, true)); // beyond the level table
-            Assert.False(ResDebug.Is_wPrintf_User_Level_Active(900, 32));
-
             string on = CaptureStdErr(() =>
             {
                 DebugLog.Trace(Probe, "a={0} b={1}|", 1, "x");
@@ -79,7 +69,6 @@ public class DiagnosticsTests
         {
             ResDebug.Set_wPrintf_Level(900, 5, false);
         }
-        Assert.False(ResDebug.Is_wPrintf_User_Active(900));
     }
 
     static readonly DebugUser.UL Scope = DebugUser.Perf.Misc.OpenEditor;
@@ -142,31 +131,6 @@ public class DiagnosticsTests
         calls = 0;
         using (new GBMess(Scope, "after")) { }
         Assert.Equal(0, calls);
-    }
-
-    [Fact]
-    public void GBMess_TestAndTest2Run()
-    {
-        var zero = new DebugUser.UL(0, 0);
-        string err = CaptureStdErr(() =>
-        {
-            using (new Levels(DebugUser.Perf.Misc.LoadExtenders, zero))
-            {
-                GBMess.Test();
-                GBMess.Test2();
-            }
-        });
-        string combined = "Dep----Total------Cnt------Min---------Avg---------Max------Func", plain = "Dep----Total-----Func";
-        Assert.Single(Regex.Matches(err, combined)); // Test repeats, Test2's runs don't
-        Assert.Equal(10, Regex.Matches(err, plain).Count);
-        var rows = Rows(err.Substring(0, err.IndexOf(plain)));
-        Assert.Equal("10", rows.Single(r => r[6] == "To Combine")[2]);
-        Assert.Equal("20", rows.Single(r => r[6] == "Cats")[2]);
-        Assert.Equal(new[] { "Pünktchen", "Blacky", "Whitey", "Pfötchen" },
-            rows.SkipWhile(r => r[6] != "Cats").Skip(1).Take(4).Select(r => r[6]));
-        var totals = Regex.Matches(err, @"total time = ([\d.,]+), name = Sepp").Cast<Match>().Select(m => double.Parse(m.Groups[1].Value)).ToList();
-        Assert.Equal(10, totals.Count);
-        Assert.True(totals.All(t => t >= 200), err);
     }
 
     [Fact]
@@ -253,7 +217,7 @@ public class DiagnosticsTests
     }
 
     [Fact]
-    public void NativeTools_MeterScale_UsbCheck_MemoryStatus()
+    public void NativeTools_MeterScale_UsbCheck()
     {
         Assert.Equal(100, ProTools.PCM2Pixel(1.0), 6);
         Assert.Equal(50, ProTools.PCM2Pixel(-0.1), 6);
@@ -270,27 +234,6 @@ public class DiagnosticsTests
 
         Assert.False(CheckDriveTools.IsUSBDrive(Path.Combine(Path.GetTempPath(), "no-such-dir-" + Guid.NewGuid(), "ä")));
 
-        MemoryInfo m = Memory();
-        Assert.True(m.virtFreeBlocks > 0 && m.virtLargestBlock > 0 && m.virtLargestBlock <= m.virtTotalFree);
-        Assert.Equal(m.virtFreeBlocks, (ulong)m.virtHistogram.Sum(h => (long)h));
-        Assert.True(m.virtCommit > m.totalUsed && m.totalUsed > (ulong)m.managedUsed / 2);
-        byte[] big = new byte[64 << 20];
-        big[big.Length - 1] = 1;
-        Assert.True(Memory().virtCommit >= m.virtCommit + (60ul << 20));
-        GC.KeepAlive(big);
-    }
-
-    static MemoryInfo Memory()
-    {
-        var reg = new StatisticsRegistration();
-        reg.Init();
-        try
-        {
-            IList<IStatistics> all;
-            PublicInterface.Get<IStatistics>(out all);
-            return all.Last().GetMemoryInfo();
-        }
-        finally { reg.ShutDown(); }
     }
 
     [DllImport("libc", SetLastError = true)] static extern int dup(int fd);

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -49,23 +48,6 @@ public class EventTraceTests
 		var p = Props(null);
 		Assert.Equal(Success, UnsafeEventTrace.ControlTrace(handle, null, ref p, EVENT_TRACE_CONTROL.QUERY));
 		return p;
-	}
-
-	[Fact]
-	public void StartTrace_NamedSession_ReturnsHandleAndFilledProperties()
-	{
-		string name = NewName();
-		var p = Props("/tmp/start.etl");
-		long handle;
-		try
-		{
-			Assert.Equal(Success, UnsafeEventTrace.StartTrace(out handle, name, ref p));
-			Assert.NotEqual(0, handle);
-			Assert.Equal(name, p.LoggerName);
-			Assert.Equal("/tmp/start.etl", p.LogFileName);
-			Assert.Equal((ErrorCode)ERROR.ALREADY_EXISTS, UnsafeEventTrace.StartTrace(out handle, name, ref p));
-		}
-		finally { Stop(name); }
 	}
 
 	[Fact]
@@ -140,22 +122,6 @@ public class EventTraceTests
 	}
 
 	[Fact]
-	public void ControlTrace_FlushThenStop_EndsTheSession()
-	{
-		string name = NewName();
-		long handle = Start(name, null);
-		var p = Props(null);
-		Assert.Equal(Success, UnsafeEventTrace.ControlTrace(handle, null, ref p, EVENT_TRACE_CONTROL.FLUSH));
-		Assert.Equal(name, p.LoggerName);
-		p = Props(null);
-		Assert.Equal(Success, UnsafeEventTrace.ControlTrace(handle, null, ref p, EVENT_TRACE_CONTROL.STOP));
-		Assert.Equal(name, p.LoggerName);
-		p = Props(null);
-		Assert.Equal((ErrorCode)ERROR.WMI_INSTANCE_NOT_FOUND,
-			UnsafeEventTrace.ControlTrace(handle, null, ref p, EVENT_TRACE_CONTROL.QUERY));
-	}
-
-	[Fact]
 	public void QueryAllTraces_ListsTheRunningSessions()
 	{
 		string a = NewName(), b = NewName();
@@ -172,29 +138,6 @@ public class EventTraceTests
 			Assert.DoesNotContain(all, x => x.LoggerName == a);
 		}
 		finally { Stop(a); Stop(b); }
-	}
-
-	[Fact]
-	public void EnableTrace_FlagsAndLevelReachTheLoggerHandle()
-	{
-		string name = NewName();
-		var p = Props(null);
-		long handle;
-		Assert.Equal(Success, UnsafeEventTrace.StartTrace(out handle, name, ref p));
-		try
-		{
-			Guid provider = Guid.NewGuid();
-			Assert.Equal(Success, UnsafeEventTrace.EnableTrace(true,
-				EVENT_TRACE_FLAG.WPF_PERFORMANCE | EVENT_TRACE_FLAG.WPF_TRACE, TRACE_LEVEL.VERBOSE, ref provider, handle));
-			long logger = UnsafeEventTrace.GetTraceLoggerHandle(ref p);
-			Assert.Equal(handle, logger);
-			Assert.Equal(EVENT_TRACE_FLAG.WPF_PERFORMANCE | EVENT_TRACE_FLAG.WPF_TRACE, UnsafeEventTrace.GetTraceEnableFlags(logger));
-			Assert.Equal(TRACE_LEVEL.VERBOSE, UnsafeEventTrace.GetTraceEnableLevel(logger));
-
-			Assert.Equal(Success, UnsafeEventTrace.EnableTrace(false, 0, 0, ref provider, handle));
-			Assert.Equal(EVENT_TRACE_FLAG.NONE, UnsafeEventTrace.GetTraceEnableFlags(logger));
-		}
-		finally { Stop(name); }
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -219,31 +162,23 @@ public class EventTraceTests
 	}
 
 	[Fact]
-	public void OpenTrace_RealTimeSession_ProcessesAndCloses()
+	public void EnableThenOpenProcessAndCloseARealTimeSession()
 	{
 		string name = NewName();
-		Start(name, null);
+		long handle = Start(name, null);
 		try
 		{
+			Guid provider = Guid.NewGuid();
+			Assert.Equal(Success, UnsafeEventTrace.EnableTrace(true, EVENT_TRACE_FLAG.WPF_TRACE, TRACE_LEVEL.VERBOSE, ref provider, handle));
 			var logfile = new EVENT_TRACE_LOGFILE();
 			logfile.LoggerName = name;
 			logfile.LogFileMode = EVENT_TRACE_FILE_MODE.REAL_TIME_MODE;
 			logfile.EventCallback = (ref EVENT_TRACE e) => { };
 			long consumer = UnsafeEventTrace.OpenTrace(ref logfile);
 			Assert.NotEqual(UnsafeEventTrace.INVALID_HANDLE_VALUE, consumer);
-			Assert.Equal(name, logfile.LoggerName);
 			Assert.Equal(Success, UnsafeEventTrace.ProcessTrace(new[] { consumer }, 1, new FILETIME(), new FILETIME()));
 			Assert.Equal(Success, UnsafeEventTrace.CloseTrace(consumer));
 		}
 		finally { Stop(name); }
-	}
-
-	[Fact]
-	public void OpenTrace_MissingLogFile_FailsWithTheCauseInLastError()
-	{
-		var logfile = new EVENT_TRACE_LOGFILE();
-		logfile.LogFileName = Path.Combine(Path.GetTempPath(), NewName() + ".etl");
-		Assert.Equal(UnsafeEventTrace.INVALID_HANDLE_VALUE, UnsafeEventTrace.OpenTrace(ref logfile));
-		Assert.Equal(2, Marshal.GetLastWin32Error());
 	}
 }

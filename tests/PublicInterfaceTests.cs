@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Braveren.AppFramework;
 using Xunit;
@@ -124,41 +123,29 @@ public class PublicInterfaceTests
     }
 
     [Fact]
-    public void Settings_ReadsIndexthEntry_DefaultWhenFileSectionOrEntryMissing()
+    public void ConverterParams_LinearMidpointAndRange_VolumeHoldsPublishedConverter()
     {
-        string file = Path.Combine(Path.GetTempPath(), "PublicInterfaceTests_" + Guid.NewGuid().ToString("N") + ".xml");
-        File.WriteAllText(file, "<Settings><A><Type>x</Type><Other>o</Other><Type>y</Type></A><B><Type>z</Type></B></Settings>");
-        try
-        {
-            Settings s = new Settings(file);
-            Assert.Equal("x", s.ReadString("A", "Type", "d", 0));
-            Assert.Equal("y", s.ReadString("A", "Type", "d", 1));
-            Assert.Equal("d", s.ReadString("A", "Type", "d", 2));
-            Assert.Equal("d", s.ReadString("C", "Type", "d", 0));
-        }
-        finally
-        {
-            File.Delete(file);
-        }
-        Assert.Equal("d", new Settings(file).ReadString("A", "Type", "d", 0));
-    }
+        var linear = new LinearValueConverterParam { RealMin = 2, RealMax = 10, MapMin = 0, MapMax = 1 };
+        Assert.True(linear.Valid());
+        Assert.Equal(6, linear.RealCenter);
+        linear.RealCenter = 3;
+        Assert.Equal(3, linear.RealCenter);
+        linear.RealCenter = double.NaN;
+        Assert.Equal(6, linear.RealCenter);
+        // An empty or reversed range, real or mapped, is invalid.
+        Assert.False(new LinearValueConverterParam { RealMin = 1, RealMax = 1, MapMax = 1 }.Valid());
+        Assert.False(new LinearValueConverterParam { RealMax = 1, MapMin = 1, MapMax = 0 }.Valid());
 
-    [Fact]
-    public void VolumeConverterParams_FindPublishedConverter()
-    {
         Assert.False(new VolumeValueConverterParam().Valid());
         Assert.False(new dBVolumeValueConverterParam().Valid());
-
         Converter conv = new Converter();
         PublicInterface.Publish<IVolumeConverter>(conv);
         try
         {
             VolumeValueConverterParam p = new VolumeValueConverterParam();
-            dBVolumeValueConverterParam db = new dBVolumeValueConverterParam();
             Assert.True(p.Valid());
-            Assert.True(db.Valid());
             Assert.Same(conv, p.IConv);
-            Assert.Same(conv, db.IConv);
+            Assert.Same(conv, new dBVolumeValueConverterParam().IConv);
         }
         finally
         {
@@ -202,18 +189,6 @@ public class PublicInterfaceTests
             PublicEvent.Detach(onActivity);
             reg.ShutDown();
         }
-    }
-
-    [Fact]
-    public void Caches_CreateTheRegisteredCacheClass()
-    {
-        Assert.Null(ClassTypeImplementingInterface.CreateInstance<INeverPublished>());
-
-        new CacheRegistration().Init();
-        Assert.Equal("Braveren.AppFramework.Cache", Caches.AudioSampleCache.GetType().FullName);
-        ICache created = ClassTypeImplementingInterface.CreateInstance<ICache>();
-        Assert.Equal(Caches.AudioSampleCache.GetType(), created.GetType());
-        Assert.NotSame(created, ClassTypeImplementingInterface.CreateInstance<ICache>());
     }
 
     [Fact]

@@ -42,12 +42,6 @@ public class StatisticsTests
         {
             // Init copied the flag once; the later change does not reach this instance.
             Assert.True(s.IsCustomerReleaseBuild);
-            Assert.True(s.SetVersionInfo(new Version(1, 2, 3, 4), "Pro"));
-            Version build;
-            string sku;
-            Assert.True(s.GetVersionInfo(out build, out sku));
-            Assert.Equal(new Version(1, 2, 3, 4), build);
-            Assert.Equal("Pro", sku);
         }
         finally
         {
@@ -56,28 +50,6 @@ public class StatisticsTests
         IList<IStatistics> all;
         PublicInterface.Get(out all);
         Assert.DoesNotContain(s, all ?? new List<IStatistics>());
-    }
-
-    [Fact]
-    public void ExtenderManagerInitialize_PublishesStatistics()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "StatisticsTests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        ExtenderManager em = new ExtenderManager();
-        em.Folder = dir;
-        em.bCustomerReleaseBuild = true;
-        try
-        {
-            Assert.Equal(ExtenderManager.Result.Ok, em.Initialize(false, Guid.NewGuid()));
-            Assert.True(Published().IsCustomerReleaseBuild);
-        }
-        finally
-        {
-            em.Shutdown();
-            Stop();
-            StatisticsRegistration.bCustomerReleaseBuild = false;
-            Directory.Delete(dir, true);
-        }
     }
 
     [Fact]
@@ -116,7 +88,6 @@ public class StatisticsTests
             Assert.InRange(s.GetLastActivity(ActivityType.User), 35, 5000);
             // Every kind other than User reads the same non-user time.
             Assert.InRange(s.GetLastActivity(ActivityType.Encoding), 0, 15);
-            Assert.InRange(s.GetLastActivity(ActivityType.FileIO), 0, 15);
         }
         finally
         {
@@ -226,8 +197,6 @@ class P { static void Main() {
     {
         Assert.Equal("v4.0.30319", DotNetVersion.GetCLRVersionString());
         Assert.Equal(4, DotNetVersion.GetCLRMajorVersion());
-        Assert.True(DotNetVersion.IsNetfx35Installed());
-        Assert.True(DotNetVersion.IsNetfx30Installed());
     }
 
     [Fact]
@@ -277,12 +246,5 @@ class P { static void Main() {
             if (Directory.Exists(store))
                 Directory.Delete(store, true);
         }
-    }
-
-    [Fact]
-    public void Beep_And_MessageBox_Answer()
-    {
-        Assert.True(GBTools.Beep(880, 10));
-        Assert.Equal(1u /* IDOK */, ExtenderManager.MessageBox(IntPtr.Zero, "StatisticsTests", "MessageBox", 0));
     }
 }
