@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace Braveren.AppFramework
@@ -157,11 +158,12 @@ namespace Braveren.AppFramework
 			{
 				if (generator.Deliver(request, srcObject, requestProps, cacheItem, target))
 				{
-					// Only a freshly generated item is disposed here. An item that came from the
-					// cache may still be referenced by the memory cache.
-					if (!haveCacheItem && ((cacheOptions & CacheOptions.Memory) == 0))
+					// An item the memory cache holds is not disposed here, since later requests
+					// may still get it. A new item, or one read from a file, is.
+					if (((cacheOptions & CacheOptions.Memory) == 0) &&
+							(!haveCacheItem || (cacheItem != GetItemFromMemoryCache(key, requestProps))))
 					{
-						// generated a new cacheItem but no memory caching requested
+						// no memory caching requested and the item is not in the memory cache
 						DisposeCacheItem(request, cacheItem);
 					}
 					request.State = CacheRequestState.Created;
@@ -340,16 +342,17 @@ namespace Braveren.AppFramework
 							if (writeSuccessful)
 							{
 								// File.Move fails if the destination exists, so the old file is
-								// deleted first. Another thread can still recreate it before the
-								// move, and the IOException handler covers that case.
-								File.Delete(cacheFilename);
+								// deleted first. A reader can keep it from being deleted, and
+								// another thread can recreate it before the move; the IOException
+								// handler covers both and removes the temp file.
 								try
 								{
+									File.Delete(cacheFilename);
 									File.Move(tempFilename, cacheFilename);
 								}
 								catch (IOException)
 								{
-									// destination exists, due to multi-thread race condition
+									// destination exists or is in use, due to multi-thread race condition
 									File.Delete(tempFilename);
 								}
 							}
@@ -368,14 +371,14 @@ namespace Braveren.AppFramework
 						{
 							if (cacheItem.Write(tempFilename, requestProps))
 							{
-								File.Delete(cacheFilename);
 								try
 								{
+									File.Delete(cacheFilename);
 									File.Move(tempFilename, cacheFilename);
 								}
 								catch (IOException)
 								{
-									// destination exists, due to multi-thread race condition
+									// destination exists or is in use, due to multi-thread race condition
 									File.Delete(tempFilename);
 								}
 							}
@@ -717,6 +720,7 @@ namespace Braveren.AppFramework
 			if (!Start())
 				return;
 
+			ClearTransientFiles();
 			ClearDirectoryTree(_cacheDirectory);
 			ClearMemoryCache();
 		}
@@ -756,7 +760,10 @@ namespace Braveren.AppFramework
 			// Clear the the in memory cache
 			_memoryCacheLock.AcquireWriterLock(-1); // infinite
 			_memoryCache.Clear();
-			_mruList.Clear();
+			lock (_mruList)
+			{
+				_mruList.Clear();
+			}
 			_memoryCacheLock.ReleaseWriterLock();
 		}
 
@@ -774,6 +781,7 @@ namespace Braveren.AppFramework
 			}
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private bool Start()
 		{
 			if (!_autoStart)
@@ -833,6 +841,9 @@ namespace Braveren.AppFramework
 
 			_isUsingExternalTransientMaintenance = false;
 
+			if (_memCleanUpTimer != null)
+				_memCleanUpTimer.Dispose();
+
 			PublicEvent.Detach<FlushCache>(OnFlushCache);
 		}
 
@@ -855,10 +866,9 @@ namespace Braveren.AppFramework
 		private String GetCacheFileName(CacheKey cacheKey, object requestProps, bool transientCache)
 		{
 			// Files are bucketed by the last two hex digits of the key, which gives up to 256
-			// subfolders. For example, key 0x1A2B goes to "2B/1A2B.thb3". This assumes the hex
-			// string has at least 2 characters. A key below 0x10 gives a single digit, and
-			// Substring then throws.
-			String hexPath = cacheKey.key.ToString("X");
+			// subfolders. For example, key 0x1A2B goes to "2B/1A2B.thb3". The hex string has at
+			// least 2 digits, so a key below 0x10 goes to "0A/0A.thb3".
+			String hexPath = cacheKey.key.ToString("X2");
 			String lastTwoDigits = hexPath.Substring(hexPath.Length - 2);
 
 			if (transientCache)
@@ -869,7 +879,7 @@ namespace Braveren.AppFramework
 
 		private String GetCacheFileName(CacheKey cacheKey, object requestProps, bool transientCache, out String path)
 		{
-			String hexPath = cacheKey.key.ToString("X");
+			String hexPath = cacheKey.key.ToString("X2");
 			String lastTwoDigits = hexPath.Substring(hexPath.Length - 2);
 
 			if (transientCache)

@@ -146,15 +146,18 @@ namespace Braveren.AppFramework
 		/// </summary>
         private static ICache GetCache(ref ICache cacheInstance, string cacheID, uint transientLimitKB)
         {
-            // Not locked, so two threads could each create an instance and one would be lost.
-            if (cacheInstance == null)
+            // Locked, so that two threads that ask first at once get the same instance.
+            lock (ThreadLock)
             {
-                cacheInstance = ClassTypeImplementingInterface.CreateInstance<ICache>();
-                ICacheInternal cacheInternal = cacheInstance as ICacheInternal;
-                if (cacheInternal != null)
+                if (cacheInstance == null)
                 {
-                    cacheInternal.CacheUniqueID = cacheID;
-                    cacheInternal.TransientFilesLimitKB = transientLimitKB;
+                    cacheInstance = ClassTypeImplementingInterface.CreateInstance<ICache>();
+                    ICacheInternal cacheInternal = cacheInstance as ICacheInternal;
+                    if (cacheInternal != null)
+                    {
+                        cacheInternal.CacheUniqueID = cacheID;
+                        cacheInternal.TransientFilesLimitKB = transientLimitKB;
+                    }
                 }
             }
             return cacheInstance;

@@ -33,9 +33,13 @@ namespace Braveren.AppFramework
             string path = srcObject as string;
             if (path != null && CanHandleExtension(path))
             {
-                // The key comes from the lowercased path's hash code. Paths that differ only in
-                // case share an entry, and different paths can collide.
-                return new CacheKey(this.GetType(), path.ToLower().GetHashCode());
+                // The key is a 64-bit FNV-1a hash of the lowercased path, seeded with the type's
+                // part of the key, so that two paths of a large library do not share an entry as
+                // they can with a 32-bit hash code. Paths that differ only in case share an entry.
+                CacheKey key = new CacheKey(this.GetType(), 0);
+                foreach (char c in path.ToLower())
+                    key.key = unchecked((key.key ^ c) * 1099511628211);
+                return key;
             }
 
             return CacheKey.None;

@@ -33,12 +33,14 @@ public class CacheTests : IDisposable
     class Gen : ICacheDataGenerator
     {
         public int Updates, Shutdowns;
-        public bool Force;
+        public bool Force, SmallKeys;
         public ManualResetEvent Gate, Entered = new ManualResetEvent(false);
         public List<int> Ids = new List<int>();
         public CacheKey CreateCacheKey(object src, object props)
         {
             Src s = src as Src;
+            if (SmallKeys)
+                return new CacheKey { key = s.Id };
             return (s != null && s.Id > 0) ? new CacheKey(typeof(Src), 1000 + s.Id) : CacheKey.None;
         }
         public bool NeedUpdate(object src, object props, ICacheItem item) { return item == null || Force; }
@@ -225,9 +227,16 @@ public class CacheTests : IDisposable
         Assert.Empty(Files("transient"));
         Assert.Equal(1, Req(c, 1, CacheOptions.File).Value);
 
+        // Clear also empties the transient folder's buckets.
+        Req(c, 2, CacheOptions.TransientFileOnly);
         c.Clear();
         Assert.Empty(Files(null));
-        Assert.Equal(4, Req(c, 1, CacheOptions.File).Value);
+        Assert.Equal(5, Req(c, 1, CacheOptions.File).Value);
+
+        // A key below 0x10 still has a bucket.
+        g.SmallKeys = true;
+        Assert.Equal(6, Req(c, 1, CacheOptions.File).Value);
+        Assert.Equal(6, Req(c, 1, CacheOptions.File).Value);
     }
 
     [Fact]
@@ -330,6 +339,11 @@ public class CacheTests : IDisposable
         ICache c = NewCache(out g);
         Target plain = Req(c, 1, CacheOptions.File);
         Assert.True(((Item)plain.Data).Disposed);
+        // So is one read from its file, or generated again over it.
+        Assert.True(((Item)Req(c, 1, CacheOptions.File).Data).Disposed);
+        g.Force = true;
+        Assert.True(((Item)Req(c, 1, CacheOptions.File).Data).Disposed);
+        g.Force = false;
 
         Target kept = new Target { KeepAlive = true };
         ICacheRequest r = c.RequestData(new Src(2), kept, null, CacheOptions.File);
@@ -339,6 +353,7 @@ public class CacheTests : IDisposable
 
         // An item the memory tier holds is not disposed.
         Assert.False(((Item)Req(c, 3, CacheOptions.MemoryAndFile).Data).Disposed);
+        Assert.False(((Item)Req(c, 3, CacheOptions.File).Data).Disposed);
     }
 
     [Fact]
@@ -473,6 +488,19 @@ public class CacheTests : IDisposable
             File.Delete(b);
             Assert.Equal(new Size(10, 10), Thumb(b, 10, 10, CacheOptions.File));
             Assert.Equal(2, Files(null).Length);
+
+            // Two images of a large library whose paths have the same 32-bit hash code get an entry each.
+            Dictionary<int, string> names = new Dictionary<int, string>();
+            string twin = null, name = null;
+            for (int i = 0; twin == null; i++)
+            {
+                name = Path.Combine(_dir, "img_" + i + ".png");
+                if (!names.TryGetValue(name.ToLower().GetHashCode(), out twin))
+                    names.Add(name.ToLower().GetHashCode(), name);
+            }
+            Thumb(Image(4, 4, Path.GetFileName(twin)), 10, 10, CacheOptions.File);
+            Thumb(Image(4, 4, Path.GetFileName(name)), 10, 10, CacheOptions.File);
+            Assert.Equal(4, Files(null).Length);
 
             string text = Path.Combine(_dir, "a.txt");
             File.WriteAllText(text, "x");
