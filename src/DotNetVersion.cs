@@ -137,8 +137,9 @@ namespace Braveren.AppFramework
             }
 
             string version = value as string;
-            // A value stored with a non-string registry type fails the check.
-            if (version == null)
+            // A value stored with a non-string registry type fails the check, and so does an
+            // absent value, which GetValue returns as the empty default.
+            if (string.IsNullOrEmpty(version))
             {
                 return false;
             }

@@ -86,20 +86,26 @@ namespace Braveren.AppFramework
             // User fills the low 16 bits and level the high bits; user 3, level 2 gives
             // 0x00020003. Print splits them back with & 0xffff and >> 16.
             _key = user | (level << 16);
-            if (!MessDict.TryGetValue(_key, out mia))
+            lock (MessDict)
             {
-                mia = new GBMessThread();
-                MessDict.Add(_key, mia);
+                if (!MessDict.TryGetValue(_key, out mia))
+                {
+                    mia = new GBMessThread();
+                    MessDict.Add(_key, mia);
+                }
             }
 
-            mia.Depth++;
-
-            // Only the first callback given while a tree is open is kept; Print clears it when the
-            // tree ends.
-            if (result != null && mia.Result == null)
+            lock (mia)
             {
-                mia.Result = result;
-                mia.Param = Param;
+                mia.Depth++;
+
+                // Only the first callback given while a tree is open is kept; Print clears it when
+                // the tree ends.
+                if (result != null && mia.Result == null)
+                {
+                    mia.Result = result;
+                    mia.Param = Param;
+                }
             }
             
             _text = Text;
@@ -140,8 +146,11 @@ namespace Braveren.AppFramework
                 double time = GBTools.GetTime() - _time;
 
                 GBMess.GBMessThread mia = null;
-                if (!MessDict.TryGetValue(_key, out mia))
-                    return;
+                lock (MessDict)
+                {
+                    if (!MessDict.TryGetValue(_key, out mia))
+                        return;
+                }
 
                 lock (mia)
                 {

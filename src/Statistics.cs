@@ -8,7 +8,7 @@ namespace Braveren.AppFramework
 {
     /// <summary>
     /// Collects mouse, uptime, idle and memory statistics; the constructor installs a thread-local
-    /// mouse hook that stays until HookMouse(false).
+    /// mouse hook that stays until the last instance calls UnhookMouse.
     /// </summary>
     class Statistics : IStatistics, IPublicInterface
     {
@@ -90,7 +90,7 @@ namespace Braveren.AppFramework
             if (nCode < 0) return CallNextHookEx(hHook, nCode, wParam, lParam);
 
             // Throws if no callback is registered; in the shown code the constructor always adds
-            // one before hooking.
+            // one before hooking, and UnhookMouse unhooks before it removes the last one.
             MouseCallbacks(new Point(MyMouseHookStruct.pt.X, MyMouseHookStruct.pt.Y));
 
             return CallNextHookEx(hHook, nCode, wParam, lParam);
@@ -128,6 +128,17 @@ namespace Braveren.AppFramework
             HookMouse(true);
             PublicEvent.Publish(_PEFlushCache);
             PublicEvent.Publish(_PEBackgroundActivity);
+        }
+
+        /// <summary>
+        /// Undoes the constructor's hook: drops this instance's callback, and the hook itself
+        /// first when no other callback is left, so the hook never calls in without one.
+        /// </summary>
+        internal void UnhookMouse()
+        {
+            MouseCallback rest = MouseCallbacks - new MouseCallback(MouseStatisticsCallback);
+            if (rest == null) HookMouse(false);
+            MouseCallbacks = rest;
         }
 
         public string Description => "IStatistics";

@@ -34,6 +34,7 @@ namespace Braveren.AppFramework
         public override Error ShutDown()
         {
             PublicInterface.Revoke<Braveren.AppFramework.IStatistics>(m_Statistics);
+            m_Statistics.UnhookMouse();
             return Error.OK;
         }
 

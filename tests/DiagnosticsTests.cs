@@ -131,6 +131,16 @@ public class DiagnosticsTests
         calls = 0;
         using (new GBMess(Scope, "after")) { }
         Assert.Equal(0, calls);
+
+        // scopes opened and closed on two threads at once close their tree, so the next one reports
+        for (int round = 1; round <= 10; round++)
+        {
+            var threads = new[] { 0, 1 }.Select(_ => new Thread(() => { for (int i = 0; i < 20000; i++) using (new GBMess(Scope, "t")) { } })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            using (new GBMess(Scope, "next", cb, null)) { }
+            Assert.Equal(round, calls);
+        }
     }
 
     [Fact]

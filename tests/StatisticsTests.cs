@@ -233,6 +233,9 @@ class P { static void Main() {
             // A value that is not a string fails.
             k.SetValue("Version", 4506, RegistryValueKind.DWord);
             Assert.False(DotNetVersion.CheckNetfx30BuildNumber());
+            // So does an absent value under an existing key.
+            k.DeleteValue("Version");
+            Assert.False(DotNetVersion.CheckNetfx30BuildNumber());
         }
         finally
         {

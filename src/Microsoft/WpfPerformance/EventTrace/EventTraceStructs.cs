@@ -58,12 +58,13 @@ namespace Microsoft.WpfPerformance.EventTrace
     public struct EVENT_TRACE_HEADER_CLASS
     {
         /// <summary>
-        /// Type and Level occupy one byte each, followed by a 16-bit version at offset 2.
+        /// Type and Level occupy one byte each (Level holds a TRACE_LEVEL value), followed by a
+        /// 16-bit version at offset 2.
         /// </summary>
         [FieldOffset(0)]
         public EVENT_TRACE_TYPE Type;
         [FieldOffset(1)]
-        public TRACE_LEVEL Level;
+        public byte Level;
         [FieldOffset(2)]
         public ushort Version;
     }

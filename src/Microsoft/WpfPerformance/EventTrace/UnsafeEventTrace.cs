@@ -277,10 +277,11 @@ namespace Microsoft.WpfPerformance.EventTrace
         public static ErrorCode RemoveTraceCallback(
             Guid eventClassGuid)
         {
-            // The key is kept with a null value rather than removed, so a later lookup for this
-            // GUID finds null and does not throw.
+            // Native code lets go of the delegate first. The key is kept with a null value rather
+            // than removed, so a later lookup for this GUID finds null and does not throw.
+            ErrorCode ret = RemoveTraceCallback(ref eventClassGuid);
             EventClassCallbacks[eventClassGuid] = null;
-            return RemoveTraceCallback(ref eventClassGuid);
+            return ret;
         }
         #endregion
 
