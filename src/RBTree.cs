@@ -197,8 +197,8 @@ namespace Braveren.AppFramework
             {
                 prevNode = currNode;
                 int cmpRes = m_Comparer.Compare(node.Key, currNode.Key);
-                // Equal keys go left, so the tree itself accepts duplicates; Add rejects them
-                // first, the ICollection Add does not.
+                // Equal keys go left, so the tree itself accepts duplicates; both Adds reject them
+                // first.
                 if (cmpRes > 0) currNode = currNode.RightChild;
                 else currNode = currNode.LeftChild;
             }
@@ -487,15 +487,20 @@ namespace Braveren.AppFramework
         {
             get
             {
-                // An absent key yields a null node, so both accessors throw NullReferenceException
-                // and the setter never adds.
+                // An absent key yields a null node: the getter throws KeyNotFoundException and the
+                // setter adds the key.
                 RBNode<TKey, TValue> keyNode = treeGetNode(key);
+                if (keyNode == null)
+                    throw new KeyNotFoundException(string.Format("Key {0} is not in dictionary", key.ToString()));
                 return keyNode.Data;
             }
             set
             {
                 RBNode<TKey, TValue> keyNode = treeGetNode(key);
-                keyNode.Data = value;
+                if (keyNode == null)
+                    treeAdd(key, value);
+                else
+                    keyNode.Data = value;
             }
 
         }
@@ -504,7 +509,7 @@ namespace Braveren.AppFramework
         #region ICollection implementation
         public void Add(KeyValuePair<TKey, TValue> item)
         {
-            treeAdd(item.Key, item.Value);
+            Add(item.Key, item.Value);
         }
 
         /// <summary>
@@ -536,7 +541,8 @@ namespace Braveren.AppFramework
 
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            return ContainsKey(item.Key);
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value);
         }
 
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -550,6 +556,8 @@ namespace Braveren.AppFramework
 
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
+            // Only a pair whose key holds the same value is removed.
+            if (!Contains(item)) return false;
             return Remove(item.Key);
         }
         #endregion
@@ -604,8 +612,8 @@ namespace Braveren.AppFramework
             get 
             {
                 if (m_Current == null) return null;
-                // The non-generic Current returns the value only, not a key-value pair.
-                return m_Current.Data;
+                // The non-generic Current returns the same key-value pair, boxed.
+                return Current;
             }
         }
 

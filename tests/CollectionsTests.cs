@@ -57,7 +57,15 @@ public class CollectionsTests
 		tree[5] = "c";
 		Assert.Equal("c", tree[5]);
 		Assert.False(tree.ContainsKey(6));
-		Assert.Throws<NullReferenceException>(() => tree[6]);
+		Assert.Throws<KeyNotFoundException>(() => tree[6]);
+		tree[6] = "d";
+		Assert.Equal("d", tree[6]);
+		ICollection<KeyValuePair<int, string>> pairs = tree;
+		Assert.Throws<ArgumentException>(() => pairs.Add(new KeyValuePair<int, string>(5, "e")));
+		Assert.Equal(2, tree.Count);
+		Assert.False(pairs.Remove(new KeyValuePair<int, string>(5, "e")));
+		Assert.True(pairs.Remove(new KeyValuePair<int, string>(5, "c")));
+		Assert.Equal(new[] { 6 }, tree.Keys);
 		tree.Clear();
 		Assert.Empty(tree.Keys);
 		Assert.Empty(tree);
