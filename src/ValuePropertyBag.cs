@@ -515,6 +515,7 @@ namespace Braveren.AppFramework
                 {
                     if ( Value.ValuePropertyList[bagIndex] is ValuePropertyBag )
                     {
+                        addObject.Parent = Value.ValuePropertyList[bagIndex];
                         (Value.ValuePropertyList[bagIndex] as ValuePropertyBag).ValuePropertyList.Insert( insertIndex, addObject );
                     }
                 }
@@ -537,7 +538,12 @@ namespace Braveren.AppFramework
             removeObject.Parent = null;
             BagAction( () => 
             {
-                Value.ValuePropertyList.Remove( removeObject );
+                // Found by identity, as Equals also matches a sibling with equal contents.
+                int index = Value.ValuePropertyList.TakeWhile( p => !ReferenceEquals( p, removeObject ) ).Count();
+                if ( index < Value.ValuePropertyList.Count )
+                {
+                    Value.ValuePropertyList.RemoveAt( index );
+                }
             } );
         }
 

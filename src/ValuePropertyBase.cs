@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 
 
 namespace Braveren.AppFramework
@@ -57,6 +58,7 @@ namespace Braveren.AppFramework
 		[field: NonSerialized]
 		private ChangeEventHandler _ChangeEvent;
 
+		[field: NonSerialized]
 		public event PropertyChangedEventHandler PropertyChanged;
 		public delegate void DoOperatorEventHandler(ValuePropertyBase sender, string operatorName, object operatorParameter);
 		[field: NonSerialized]
@@ -144,11 +146,17 @@ namespace Braveren.AppFramework
 		}
 
 		/// <summary>
-		/// Non-serialized fields skip their initializers on binary deserialization, so this comes
-		/// back false rather than true.
+		/// Non-serialized fields skip their initializers on binary deserialization, so
+		/// OnDeserializing sets this back to true.
 		/// </summary>
 		[NonSerialized]
 		bool _NameVisible = true;
+
+		[OnDeserializing]
+		private void OnDeserializing(StreamingContext context)
+		{
+			_NameVisible = true;
+		}
 		#endregion
 
 		/// <summary>

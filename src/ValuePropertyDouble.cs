@@ -156,10 +156,9 @@ namespace Braveren.AppFramework
 			{
 				double granularity = _granularity;
 				// Rounds half away from zero to the nearest step. Example: 0.125 with step 0.05
-				// gives (int)(2.5 + 0.5) * 0.05 = 0.15; -0.125 gives -0.15. The int cast limits
-				// value / granularity to the int range.
+				// gives Math.Truncate(2.5 + 0.5) * 0.05 = 0.15; -0.125 gives -0.15.
 				double rawValue = value;
-				value = (int)(rawValue / granularity + (double)Math.Sign(rawValue) * 0.5) * granularity;
+				value = Math.Truncate(rawValue / granularity + (double)Math.Sign(rawValue) * 0.5) * granularity;
 			}
 			return value;
 		}

@@ -35,11 +35,11 @@ namespace Braveren.AppFramework
 		}
 
 		/// <summary>
-		/// Only the file name is written as text, without the directory.
+		/// The full path is written as text, so reading it back gives the same file.
 		/// </summary>
 		public override string ValueToText()
 		{
-			return Value.Name;
+			return Value.FullName;
 		}
 
 		public override void TextToValue(string text)

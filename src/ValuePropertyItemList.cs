@@ -189,6 +189,7 @@ namespace Braveren.AppFramework
 		public void Clear()
 		{
 			Value.ItemList.Clear();
+			Value.RecentItemList.Clear();
 		}
 
 		public void ClearToolTip()
@@ -218,7 +219,7 @@ namespace Braveren.AppFramework
 		{
 			// The stored index, not DefaultItem, which a mapped list reports as a mapped value.
 			SelectedItem = _defaultItem;
-			if (Value.RecentItemList.Count > 0)
+			if (Value.RecentItemList.Count > 0 && _defaultItem >= 0)
 			{
 				// In the displayed list the default sits after the recent entries and the
 				// separator. Example: 2 recent items and default 3 give index 6.
@@ -237,7 +238,7 @@ namespace Braveren.AppFramework
 			// real position when recent items exist.
 			if (_valueSelectedIndex <= Value.ItemList.Count - 1)
 			{
-				if (Value.RecentItemList.Count > 0)
+				if (Value.RecentItemList.Count > 0 && _valueSelectedIndex >= 0)
 				{
 					SelectedItem = GetActualIndex(Value.ItemList[_valueSelectedIndex]);
 				}
@@ -250,7 +251,7 @@ namespace Braveren.AppFramework
 
 		public void RefreshSelectedIndex()
 		{
-			if (Value.RecentItemList.Count > 0)
+			if (Value.RecentItemList.Count > 0 && SelectedItem >= 0)
 			{
 				_valueSelectedIndex = SelectedItem + Value.RecentItemList.Count + 1;
 			}
@@ -291,7 +292,7 @@ namespace Braveren.AppFramework
 		{
 			// When a separator is present, positions 0 and 1 are taken as recent entries, so they
 			// are ignored as new picks.
-			if (selectedItem <= Value.ItemList.Count - 1 && (!Value.ItemList.Contains(SeparatorText) || selectedItem >= 2))
+			if (selectedItem >= 0 && selectedItem <= Value.ItemList.Count - 1 && (!Value.ItemList.Contains(SeparatorText) || selectedItem >= 2))
 			{
 				_isNeedRefreshRecentItems = false;
 				string item = Value.ItemList[selectedItem];
@@ -304,6 +305,7 @@ namespace Braveren.AppFramework
 					{
 						Value.ItemList.RemoveAt(0);
 					}
+					selectedItem -= Value.RecentItemList.Count + 1;
 				}
 				// Keeps at most two recent items, newest first. A repeated pick moves to the
 				// front; otherwise the oldest is dropped.
@@ -328,6 +330,8 @@ namespace Braveren.AppFramework
 						Value.ItemList.Insert(j, Value.RecentItemList[j]);
 					}
 					Value.ItemList.Insert(Value.RecentItemList.Count, SeparatorText);
+					// The displayed index follows the picked item to its place in the rebuilt list.
+					_valueSelectedIndex = selectedItem + Value.RecentItemList.Count + 1;
 				}
 				_isNeedRefreshRecentItems = true;
 			}

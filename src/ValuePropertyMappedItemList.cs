@@ -3,6 +3,7 @@ namespace Braveren.AppFramework
 	/// <summary>
 	/// Choice list whose index can be translated through Mapping into another numbering, and back.
 	/// </summary>
+	[System.Serializable]
 	public class ValuePropertyMappedItemList : ValuePropertyItemList
 	{
 		private bool _canCollapse;

@@ -3,6 +3,7 @@ using System.Collections;
 
 namespace Braveren.AppFramework
 {
+	[Serializable]
 	public class ValuePropertyPreset<T>
 	{
 		public bool IsOverriden { get; set; }

@@ -42,7 +42,8 @@ namespace Braveren.AppFramework
 
 		protected override bool MinGreaterThanMax(Rect min, Rect max)
 		{
-			return max.IntersectsWith(min);
+			// Only the min's size is used, so it must fit in the max rectangle.
+			return min.Width > max.Width || min.Height > max.Height;
 		}
 	}
 }

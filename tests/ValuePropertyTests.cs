@@ -89,6 +89,17 @@ public class ValuePropertyTests
 		// Grown to the minimum size, then cut to the max rectangle.
 		Assert.Equal(new Rect(20, 20, 10, 30), r.Value);
 		Assert.Equal(new Rect(0, 0, 10, 10), r.MinRange);
+		// A min size that fits the max rectangle is no inverted range; a wider one is.
+		string err = DiagnosticsTests.CaptureStdErr(() =>
+		{
+			using (new DiagnosticsTests.Levels(DebugUser.Af.Default.Warning))
+			{
+				new ValuePropertyRect("ok", "", new Rect(0, 0, 10, 10), new Rect(0, 0, 100, 50), new Rect(), true, true, false, null, null);
+				new ValuePropertyRect("wide", "", new Rect(0, 0, 200, 10), new Rect(0, 0, 100, 50), new Rect(), true, true, false, null, null);
+			}
+		});
+		Assert.DoesNotContain("'ok'", err);
+		Assert.Contains("'wide' has min", err);
 
 		var s = new ValuePropertySize("s", "", true, true, false, null, null);
 		s.MinRange = new Size(16, 16);
@@ -154,6 +165,14 @@ public class ValuePropertyTests
 		Assert.Null(bag.GetProperty("x"));
 		bag.RemoveAtProperty(0);
 		Assert.Equal(1, bag.Count);
+		// Two empty bags are Equal; the one given is removed.
+		var e1 = new ValuePropertyBag("e1");
+		var e2 = new ValuePropertyBag("e2");
+		bag.Add(e1);
+		bag.Add(e2);
+		bag.RemoveProperty(e2);
+		Assert.Same(e1, bag.GetProperty("e1"));
+		Assert.Null(bag.GetProperty("e2"));
 		bag.Clear();
 		Assert.True(bag.IsEmpty);
 	}
@@ -237,6 +256,7 @@ public class ValuePropertyTests
 	{
 		var l = List("A", "B", "C", "D");
 		l.ValueSelectedIndex = 2;
+		Assert.Equal(2, l.SelectedItem);
 		Assert.Equal(new[] { "C" }, l.Value.RecentItemList);
 		Assert.Equal(new[] { "C", null, "A", "B", "C", "D" }, l.Value.ItemList);
 		l.ValueSelectedIndex = 5;
@@ -256,6 +276,20 @@ public class ValuePropertyTests
 		Assert.Equal(2, l.SelectedItem);
 		Assert.Equal(5, l.ValueSelectedIndex);
 		Assert.True(l.IsDefault);
+
+		// Clearing the selection, with recent items and before any.
+		l.ValueSelectedIndex = -1;
+		Assert.Equal(-1, l.SelectedItem);
+		Assert.Equal(-1, l.ValueSelectedIndex);
+		var fresh = List("A", "B");
+		fresh.ValueSelectedIndex = -1;
+		Assert.Empty(fresh.Value.RecentItemList);
+		// A cleared and refilled list has no recent block.
+		l.Clear();
+		l.AddItem("X");
+		l.AddItem("Y");
+		l.SelectedItem = 1;
+		Assert.Equal(1, l.ValueSelectedIndex);
 	}
 
 	[Fact]
@@ -418,6 +452,13 @@ public class ValuePropertyTests
 	{
 		ValuePropertyInt w, h;
 		var bag = LockedBag(out w, out h, true);
+		// A listener such as a bound view is left out; presets and mapped lists go along.
+		var seen = new List<string>();
+		w.PropertyChanged += (s, e) => seen.Add(e.PropertyName);
+		var size = new ValuePropertySize("s", "", true, true, false, null, null);
+		size.AddPreset("HD", new Size(1280, 720), false);
+		bag.Add(size);
+		bag.Add(new ValuePropertyMappedItemList("m", "m", "", true, true, false, null, null));
 		var ms = new MemoryStream();
 		new BinaryFormatter().Serialize(ms, bag);
 		ms.Position = 0;
@@ -425,6 +466,7 @@ public class ValuePropertyTests
 		var w2 = (ValuePropertyInt)copy.GetProperty("w");
 		var h2 = (ValuePropertyInt)copy.GetProperty("h");
 		Assert.True(w2.PropertyLocking.IsLocked);
+		Assert.True(w2.NameVisible);
 		copy.UpdateLocks();
 		w2.Value = 30;
 		Assert.Equal(20, h2.Value);
@@ -458,5 +500,10 @@ public class ValuePropertyTests
 		Assert.Equal("10", f.ValueToText());
 		f.TextToValue("fast");
 		Assert.Equal(10, f.Value);
+
+		var fi = new FileInfo(Path.Combine(Path.GetTempPath(), "a.txt"));
+		var file = new ValuePropertyFile("file", "", fi, true, true, false, null);
+		file.TextToValue(file.ValueToText());
+		Assert.Equal(fi.FullName, file.Value.FullName);
 	}
 }
