@@ -10,7 +10,7 @@ namespace Braveren.AppFramework
 	/// and operator notices climb the Parent chain.
 	/// </summary>
 	[Serializable]
-	public abstract class ValuePropertyBase : IValuePorpertyBase, INotifyPropertyChanged
+	public abstract class ValuePropertyBase : IValuePropertyBase, INotifyPropertyChanged
 	{
 		private ValuePropertyDescriptions _Description;
 

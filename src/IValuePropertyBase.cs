@@ -6,7 +6,7 @@ namespace Braveren.AppFramework
     /// <summary>
     /// Represents the interface class from which all ValuePropertyBase and derived classes will implement.
     /// </summary>
-    internal interface IValuePorpertyBase
+    internal interface IValuePropertyBase
     {
         /// <value>
         /// The ValuePropertyBase.<strong>Name</strong> property represents the name of the property.
