@@ -99,8 +99,8 @@ namespace Braveren.AppFramework
 		{
 			// Throws InvalidCastException when the source holds a different TValue. OnChange fires
 			// even if nothing differs.
-			ValueProperty<TValue> fromDoubleValueProperty = (ValueProperty<TValue>)fromValueProperty;
-			_Value = fromDoubleValueProperty._Value;
+			ValueProperty<TValue> fromTypedValueProperty = (ValueProperty<TValue>)fromValueProperty;
+			_Value = fromTypedValueProperty._Value;
 			OnChange("Value");
 			CheckIsDefault();
 		}
