@@ -154,11 +154,9 @@ namespace Braveren.AppFramework
 			}
 			if (_granularity != 0.0)
 			{
-				double granularity = _granularity;
 				// Rounds half away from zero to the nearest step. Example: 0.125 with step 0.05
 				// gives Math.Truncate(2.5 + 0.5) * 0.05 = 0.15; -0.125 gives -0.15.
-				double rawValue = value;
-				value = Math.Truncate(rawValue / granularity + (double)Math.Sign(rawValue) * 0.5) * granularity;
+				value = Math.Truncate(value / _granularity + Math.Sign(value) * 0.5) * _granularity;
 			}
 			return value;
 		}
