@@ -40,7 +40,7 @@ namespace Braveren.AppFramework
 		protected bool _isNeedRecentItems;
 
 		/// <summary>
-		/// RefreshRecentItems writes the limit as the literal 2 rather than using this constant.
+		/// Largest number of recent items kept at the front of the displayed list.
 		/// </summary>
 		protected const int MaxRecentItemCount = 2;
 
@@ -309,16 +309,16 @@ namespace Braveren.AppFramework
 				}
 				// Keeps at most two recent items, newest first. A repeated pick moves to the
 				// front; otherwise the oldest is dropped.
-				if (Value.RecentItemList.Count < 2 && !Value.RecentItemList.Contains(item))
+				if (Value.RecentItemList.Count < MaxRecentItemCount && !Value.RecentItemList.Contains(item))
 				{
 					Value.RecentItemList.Insert(0, item);
 				}
-				else if (Value.RecentItemList.Count == 2 && Value.RecentItemList.Contains(item))
+				else if (Value.RecentItemList.Count == MaxRecentItemCount && Value.RecentItemList.Contains(item))
 				{
 					Value.RecentItemList.Remove(item);
 					Value.RecentItemList.Insert(0, item);
 				}
-				else if (Value.RecentItemList.Count == 2)
+				else if (Value.RecentItemList.Count == MaxRecentItemCount)
 				{
 					Value.RecentItemList.RemoveAt(1);
 					Value.RecentItemList.Insert(0, item);
