@@ -71,10 +71,10 @@ namespace Braveren.AppFramework
 			{
 				// Values above the last index are clamped, but negative values are kept, so -1
 				// still means no selection.
-				int num = Math.Min(value, Count - 1);
-				if (num != _selectedItem)
+				int index = Math.Min(value, Count - 1);
+				if (index != _selectedItem)
 				{
-					_selectedItem = num;
+					_selectedItem = index;
 					OnChange("SelectedItem");
 					RefreshSelectedIndex();
 				}
@@ -91,10 +91,10 @@ namespace Braveren.AppFramework
 			{
 				// The displayed list can shift as recent entries are inserted, so the index is
 				// clamped to the current count.
-				int num = Math.Min(value, Count - 1);
-				if (num != _valueSelectedIndex)
+				int index = Math.Min(value, Count - 1);
+				if (index != _valueSelectedIndex)
 				{
-					_valueSelectedIndex = num;
+					_valueSelectedIndex = index;
 					// _isNeedRefreshRecentItems is false while RefreshRecentItems is rebuilding
 					// the list, which blocks re-entering it through the selection updates.
 					if (IsNeedRecentItems && _isNeedRefreshRecentItems)

@@ -31,12 +31,12 @@ namespace Braveren.AppFramework
 			get
 			{
 				// Indexes that Mapping does not cover are returned unmapped.
-				int num = SelectedItem;
-				if (Mapping == null || num >= Mapping.Length)
+				int selectedItem = SelectedItem;
+				if (Mapping == null || selectedItem >= Mapping.Length)
 				{
-					return num;
+					return selectedItem;
 				}
-				return Mapping[num];
+				return Mapping[selectedItem];
 			}
 			set
 			{

@@ -37,14 +37,14 @@ namespace Braveren.AppFramework
 	{
 		public int Compare(object x, object y)
 		{
-			ValuePropertyPreset<T> valuePropertyPreset = (ValuePropertyPreset<T>)x;
-			ValuePropertyPreset<T> valuePropertyPreset2 = (ValuePropertyPreset<T>)y;
+			ValuePropertyPreset<T> presetX = (ValuePropertyPreset<T>)x;
+			ValuePropertyPreset<T> presetY = (ValuePropertyPreset<T>)y;
 			// A custom preset goes after a named one; two of the same kind are ordered by name.
-			if (valuePropertyPreset.IsCustom != valuePropertyPreset2.IsCustom)
+			if (presetX.IsCustom != presetY.IsCustom)
 			{
-				return valuePropertyPreset.IsCustom ? 1 : -1;
+				return presetX.IsCustom ? 1 : -1;
 			}
-			return StringComparer.Ordinal.Compare(valuePropertyPreset.Name, valuePropertyPreset2.Name);
+			return StringComparer.Ordinal.Compare(presetX.Name, presetY.Name);
 		}
 	}
 }
