@@ -417,7 +417,7 @@ namespace Braveren.AppFramework
 			WeakReference cacheRef = new WeakReference(cacheItem);
 			try
 			{
-				_memoryCacheLock.AcquireWriterLock(-1); // infinite
+				_memoryCacheLock.AcquireWriterLock(Timeout.Infinite);
 				if (replace)
 					GetMemoryCache(requestProps)[key] = cacheRef;
 				else
@@ -439,7 +439,7 @@ namespace Braveren.AppFramework
 
 			try
 			{
-				_memoryCacheLock.AcquireReaderLock(-1); // infinite
+				_memoryCacheLock.AcquireReaderLock(Timeout.Infinite);
 				if (HaveMemoryCache(requestProps))
 				{
 					itemFound = GetMemoryCache(requestProps).TryGetValue(key, out cacheRef);
@@ -758,7 +758,7 @@ namespace Braveren.AppFramework
 		private void ClearMemoryCache()
 		{
 			// Clear the the in memory cache
-			_memoryCacheLock.AcquireWriterLock(-1); // infinite
+			_memoryCacheLock.AcquireWriterLock(Timeout.Infinite);
 			_memoryCache.Clear();
 			lock (_mruList)
 			{
@@ -911,7 +911,7 @@ namespace Braveren.AppFramework
 
 			try
 			{
-				_memoryCacheLock.AcquireWriterLock(-1); // infinite
+				_memoryCacheLock.AcquireWriterLock(Timeout.Infinite);
 				foreach (KeyValuePair<CacheKey, WeakReference> kvp in _memoryCache)
 				{
 					if (!kvp.Value.IsAlive)
