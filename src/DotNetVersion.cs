@@ -147,7 +147,7 @@ namespace Braveren.AppFramework
             versionParts = version.Split('.');
             //Check to see the build number. If it is installed, .Net Framework 3.0 build number should be more than 4506.   
 
-            if (versionParts.Length < (int)1)
+            if (versionParts.Length < 1)
             {
                 return false;
             }
@@ -159,7 +159,7 @@ namespace Braveren.AppFramework
             else if (int.Parse(versionParts[0], CultureInfo.InvariantCulture) == NETFX30VERSIONMAJOR)
             {
 
-                if (versionParts.Length < (int)2)
+                if (versionParts.Length < 2)
                 {
                     return false;
                 }
@@ -170,7 +170,7 @@ namespace Braveren.AppFramework
                 }
                 else if (int.Parse(versionParts[1], CultureInfo.InvariantCulture) == NETFX30VERSIONMINOR)
                 {
-                    if (versionParts.Length < (int)3)
+                    if (versionParts.Length < 3)
                     {
                         return false;
                     }
@@ -181,7 +181,7 @@ namespace Braveren.AppFramework
                     }
                     else if (int.Parse(versionParts[2], CultureInfo.InvariantCulture) == NETFX30BUILDNUMBER)
                     {
-                        if (versionParts.Length < (int)4)
+                        if (versionParts.Length < 4)
                         {
                             return false;
                         }
