@@ -67,12 +67,12 @@ namespace Braveren.AppFramework
         #region Methods
 
         public GBMess(DebugUser.UL ul, string Text)
-            : this((uint)ul.user, (uint)ul.level, Text, null, null)
+            : this(ul.user, ul.level, Text, null, null)
         {            
         }
 
         public GBMess(DebugUser.UL ul, string Text, GBMessResult result, object Param)
-            : this((uint)ul.user, (uint)ul.level, Text, result, Param)
+            : this(ul.user, ul.level, Text, result, Param)
         {
         }
 

@@ -27,11 +27,11 @@ namespace Braveren.AppFramework
         }
 
         /// <summary>
-        /// Takes a DebugUser.UL and casts its user and level to uint for the native calls.
+        /// Takes a DebugUser.UL and converts its user and level to uint for the native calls.
         /// </summary>
         public static void wPrintf(DebugUser.UL ul, string lpFormat)
         {
-            bd((uint)ul.user, (uint)ul.level, lpFormat);
+            bd(ul.user, ul.level, lpFormat);
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Braveren.AppFramework
         /// </summary>
         public static bool Is_wPrintf_User_Level_Active(DebugUser.UL ul)
         {
-            return Is_wPrintf_User_Level_Active((uint)ul.user, (uint)ul.level);
+            return Is_wPrintf_User_Level_Active(ul.user, ul.level);
         }
     }
 }
