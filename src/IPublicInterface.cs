@@ -28,7 +28,7 @@ namespace Braveren.AppFramework
         public static bool Publish<T>(T interfaceReg) where T : IPublicInterface
         {
             // alignment of InterfaceMap key and IChangeNotify key is assured (T = T)
-            return Publish(typeof(T), (IPublicInterface)interfaceReg);
+            return Publish(typeof(T), interfaceReg);
         }
 
 

@@ -11,14 +11,13 @@ namespace Braveren.AppFramework
 
         public void Attach(System.MulticastDelegate Handler)
         {
-            // The cast through object compiles for any delegate type and throws
-            // InvalidCastException at run time if Handler is not a FlushCache.
-            Flush += (FlushCache)(object) Handler;
+            // The cast throws InvalidCastException at run time if Handler is not a FlushCache.
+            Flush += (FlushCache)Handler;
         }
 
         public void Detach(System.MulticastDelegate Handler)
         {
-            Flush -= (FlushCache)(object)Handler;
+            Flush -= (FlushCache)Handler;
         }
 
         public void Execute(object Hint)
@@ -39,12 +38,12 @@ namespace Braveren.AppFramework
 
         public void Attach(System.MulticastDelegate Handler)
         {
-            CBA += (ControlBackgroundActivity)(object)Handler;
+            CBA += (ControlBackgroundActivity)Handler;
         }
 
         public void Detach(System.MulticastDelegate Handler)
         {
-            CBA -= (ControlBackgroundActivity)(object)Handler;
+            CBA -= (ControlBackgroundActivity)Handler;
         }
 
         public void Execute(bool bSuspend, object Hint)
