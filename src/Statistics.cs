@@ -233,11 +233,11 @@ namespace Braveren.AppFramework
 
             // The header is traced only when this trace level has just become active, not on every
             // call.
-            bool bHisto = ResDebug.Is_wPrintf_User_Level_Active(301u, 10u);
+            bool bHisto = ResDebug.Is_wPrintf_User_Level_Active(DebugUser.Perf.Misc.u, 10u);
             if (bHisto)
             {
-                if (!bLastHisto) DebugLog.Traceln(301u, 10u, info.Header);
-                DebugLog.Traceln(301u, 10u, info.ToString());
+                if (!bLastHisto) DebugLog.Traceln(DebugUser.Perf.Misc.u, 10u, info.Header);
+                DebugLog.Traceln(DebugUser.Perf.Misc.u, 10u, info.ToString());
             }
             bLastHisto = bHisto;
 
