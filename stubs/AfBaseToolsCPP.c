@@ -94,9 +94,8 @@ int Set_wPrintf_Level(uint32_t uUser, uint32_t uLevel, int bLevelOn)
 
 /* ---- meter scale ---- */
 
-double dB2Pixel(double pcm)
+double dB2Pixel(double db)
 {
-	double db = pcm;
 	if (!(db >= -70.0))
 		return 0.0;
 	if (db < -60.0)
