@@ -89,7 +89,7 @@ namespace Braveren.AppFramework
             // Negative codes must be passed on without processing, as the hook contract requires.
             if (nCode < 0) return CallNextHookEx(hHook, nCode, wParam, lParam);
 
-            // Throws if no callback is registered; in the shown code the constructor always adds
+            // Throws if no callback is registered; in this library the constructor always adds
             // one before hooking, and UnhookMouse unhooks before it removes the last one.
             MouseCallbacks(new Point(MyMouseHookStruct.pt.X, MyMouseHookStruct.pt.Y));
 
