@@ -173,7 +173,7 @@ namespace Microsoft.WpfPerformance.EventTrace
         {
             EmptyProperties = new EVENT_TRACE_PROPERTIES();
             EventClassCallbacks = new Dictionary<Guid, EventClassCallback>();
-            EmptyProperties.Wnode.BufferSize = 4216;
+            EmptyProperties.Wnode.BufferSize = EVENT_TRACE_PROPERTIES.UnmanagedSize;
         }
 
         #endregion
