@@ -378,7 +378,7 @@ namespace Microsoft.WpfPerformance.EventTrace
         }
 
         /// <summary>
-        /// Not called by the shown code in this class.
+        /// Not called in this class.
         /// </summary>
         private static IntPtr CopyPropertiesToIntPtr(
             EVENT_TRACE_PROPERTIES properties)
